@@ -1,0 +1,16 @@
+#pragma warning disable 1591
+
+namespace PeldeLio {
+	public partial class Resource {
+		
+		public partial class Color {
+			
+			static Color() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Color() {
+			}
+		}
+	}
+}

@@ -1,0 +1,186 @@
+using PeldeLio.Translation;
+using Microsoft.Maui.Devices.Sensors;
+using Microsoft.Maui.Media;
+using System.Threading;
+using System.Linq;
+
+namespace PeldeLio.Views;
+
+public partial class DescriptionPage : ContentPage
+{
+   /// <summary>
+   /// Name stem of the packaged text file; the language code is appended, as in "{valore}_it.txt".
+   /// </summary>
+   public string valore;
+    public CancellationTokenSource cts { get; set; }
+    /// <summary>
+    /// When set, picks the text file's language; otherwise the language from SettingsPage is used.
+    /// </summary>
+    public static Language SelectedLanguage { get; set; }
+    /// <summary>
+    /// Starts true because OnAppearing begins speaking, so the first button press or shake turns
+    /// speech off.
+    /// </summary>
+    bool variabileSuono = true;
+    SpeechOptions options = new SpeechOptions();
+
+
+
+    public DescriptionPage(string ilValore)
+	{
+        valore = ilValore;
+        InitializeComponent();
+        ToggleShake();
+	}
+
+    /// <summary>
+    /// Chooses the first installed voice whose language contains "it" for it-IT, else "en"; locale
+    /// stays null if none matches.
+    /// </summary>
+    public async Task SpeakSettings()
+    {
+        var Culture = await TextToSpeech.GetLocalesAsync();
+        Locale locale;
+        if (SettingsPage.SelectedLanguage.Culture == "it-IT")
+        {
+            locale = Culture.FirstOrDefault(locale => locale.Language.Contains("it"));
+        }
+        else
+        {
+            locale = Culture.FirstOrDefault(locale => locale.Language.Contains("en"));
+        }
+        SpeechOptions options = new SpeechOptions
+        {
+            Pitch = 1.1f,
+            Volume = 1.0f,
+            Locale = locale
+        };
+        this.options = options;
+    }
+
+    protected override async void OnAppearing()
+    {
+        // Half-second pause before loading settings and speaking.
+        await Time();
+        await SpeakSettings();
+
+        string lingua;
+
+        if (SelectedLanguage != null)
+        {
+            // Takes the first two characters of the culture, so "it-IT" opens "{valore}_it.txt".
+            lingua = SelectedLanguage.Culture.Substring(0, 2);
+        }
+        else
+        {
+            lingua = SettingsPage.SelectedLanguage.Culture.Substring(0, 2);
+        }
+
+        // A fresh token source per utterance, so a previous cancel does not stop the new one.
+        cts = new CancellationTokenSource();
+        using var stream1 = await FileSystem.OpenAppPackageFileAsync($"{valore}_{lingua}.txt");
+        using var reader1 = new StreamReader(stream1);
+        var contents1 = reader1.ReadToEnd();
+
+
+        // Awaits until speech ends or the token is cancelled by leaving the page, back, button or
+        // shake.
+        await TextToSpeech.Default.SpeakAsync(contents1, options, cancelToken: cts.Token);
+    }
+
+    protected override bool OnBackButtonPressed()
+    {
+        CancelSpeech();
+        return base.OnBackButtonPressed();
+    }
+
+    protected override void OnDisappearing()
+    {
+        cts?.Cancel();
+    }
+
+    public void CancelSpeech()
+    {
+        // Returns when there is no token source or it was already cancelled, so Cancel runs at
+        // most once per source.
+        if (cts?.IsCancellationRequested ?? true)
+            return;
+
+
+        cts.Cancel();
+    }
+
+    private async void OnButtonClicked(object sender, EventArgs e)
+    {
+        await Speak();
+    }
+
+    /// <summary>
+    /// Subscribes and starts the sensor if it is not monitoring, otherwise stops and unsubscribes;
+    /// the sensor is shared app-wide, so a second page flips the state.
+    /// </summary>
+    private void ToggleShake()
+    {
+        if (Accelerometer.Default.IsSupported)
+        {
+            if (!Accelerometer.Default.IsMonitoring)
+            {
+                Accelerometer.Default.ShakeDetected += Accelerometer_ShakeDetected;
+                Accelerometer.Default.Start(SensorSpeed.Fastest);
+            }
+            else
+            {
+                Accelerometer.Default.Stop();
+                Accelerometer.Default.ShakeDetected -= Accelerometer_ShakeDetected;
+            }
+        }
+    }
+
+    private async Task Speak()
+    {
+        // Each press or shake flips the state: true speaks the text again, false stops it.
+        variabileSuono = !variabileSuono;
+        if (variabileSuono == true)
+        {
+            string lingua;
+            if (SelectedLanguage != null)
+            {
+                lingua = SelectedLanguage.Culture.Substring(0, 2);
+            }
+            else
+            {
+                lingua = SettingsPage.SelectedLanguage.Culture.Substring(0, 2);
+            }
+
+            cts = new CancellationTokenSource();
+            using var stream1 = await FileSystem.OpenAppPackageFileAsync($"{valore}_{lingua}.txt");
+            using var reader1 = new StreamReader(stream1);
+            var contents1 = reader1.ReadToEnd();
+            Immagine.Source = "audio.svg";
+            await TextToSpeech.Default.SpeakAsync(contents1, options, cancelToken: cts.Token);
+        }
+        else
+        {
+            // With nothing playing or already cancelled, returns before the icon is switched to
+            // off.
+            if (cts?.IsCancellationRequested ?? true)
+                return;
+            cts.Cancel();
+            Immagine.Source = "audiooff.svg";
+
+        }
+        // Half-second delay after every toggle.
+        await Time();
+
+    }
+
+    private async void Accelerometer_ShakeDetected(object sender, EventArgs e)
+    {
+       await Speak();
+    }
+
+    private async Task Time()
+    {
+        await Task.Delay(500);
+    }
+}
