@@ -33,7 +33,7 @@ namespace PeldeLio
         public MainPage()
         {
             //limita la fotocamera ai soli QR code
-            BarcodeScanner.Mobile.Methods.SetSupportBarcodeFormat(BarcodeFormats.QR);
+            BarcodeScanner.Mobile.Methods.SetSupportBarcodeFormat(BarcodeFormats.QRCode);
             LocalizationResourceManager = LocalizationResourceManager.Instance;
             InitializeComponent();
         }
@@ -226,7 +226,7 @@ namespace PeldeLio
             }
             else if (tagInfo.IsEmpty)
             {
-                await ShowAlert(LocalizationResourceManager["EmptyTag"].ToString(), title);
+                await ShowAlert(LocalizationResourceManager["TagEmpty"].ToString(), title);
             }
             else
             {

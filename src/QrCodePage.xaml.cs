@@ -2,7 +2,6 @@ using PeldeLio.Popups;
 using PeldeLio.Translation;
 using PeldeLio.Views;
 using BarcodeScanner.Mobile;
-using CommunityToolkit.Maui.Extensions;
 using CommunityToolkit.Maui.Views;
 
 namespace PeldeLio;

@@ -30,7 +30,6 @@ public partial class DescriptionPage : ContentPage
 	{
         valore = ilValore;
         InitializeComponent();
-        ToggleShake();
 	}
 
     /// <summary>
@@ -60,6 +59,7 @@ public partial class DescriptionPage : ContentPage
 
     protected override async void OnAppearing()
     {
+        ToggleShake();
         // Half-second pause before loading settings and speaking.
         await Time();
         await SpeakSettings();
@@ -97,6 +97,7 @@ public partial class DescriptionPage : ContentPage
     protected override void OnDisappearing()
     {
         cts?.Cancel();
+        ToggleShake();
     }
 
     public void CancelSpeech()
@@ -116,8 +117,8 @@ public partial class DescriptionPage : ContentPage
     }
 
     /// <summary>
-    /// Subscribes and starts the sensor if it is not monitoring, otherwise stops and unsubscribes;
-    /// the sensor is shared app-wide, so a second page flips the state.
+    /// Called as the page appears and as it disappears: starts the shared sensor and subscribes, then
+    /// stops it and unsubscribes, so a shake acts only on the description page that is shown.
     /// </summary>
     private void ToggleShake()
     {

@@ -27,14 +27,12 @@ public partial class DescriptionPageVedenti : ContentPage
 	{
         valore = ilValore;
         InitializeComponent();
-        ToggleShake();
     }
 
     /// <summary>
-    /// async void: callers cannot await it, so options may still hold the defaults when OnAppearing
-    /// begins speaking.
+    /// Chooses the voice of the selected language; OnAppearing awaits it before the first reading.
     /// </summary>
-    public async void SpeakSettings()
+    public async Task SpeakSettings()
     {
         var Culture = await TextToSpeech.GetLocalesAsync();
         Locale locale;
@@ -59,9 +57,10 @@ public partial class DescriptionPageVedenti : ContentPage
 
     protected override async void OnAppearing()
     {
+        ToggleShake();
         await Time();
 
-        SpeakSettings();
+        await SpeakSettings();
 
         string lingua;
         if (SelectedLanguage != null)
@@ -94,6 +93,7 @@ public partial class DescriptionPageVedenti : ContentPage
     protected override void OnDisappearing()
     {
         cts?.Cancel();
+        ToggleShake();
     }
 
     public void CancelSpeech()
@@ -112,8 +112,8 @@ public partial class DescriptionPageVedenti : ContentPage
     }
 
     /// <summary>
-    /// The accelerometer is shared: if already monitoring, this call stops it and unsubscribes
-    /// instead.
+    /// The accelerometer is shared: started and subscribed as the page appears, stopped and
+    /// unsubscribed as it disappears, so a shake acts only on the page that is shown.
     /// </summary>
     private void ToggleShake()
     {

@@ -1,0 +1,9 @@
+namespace PeldeLio.Views;
+
+public partial class SelravanPage : ContentPage
+{
+    public SelravanPage()
+    {
+        InitializeComponent();
+    }
+}
