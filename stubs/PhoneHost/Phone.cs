@@ -20,19 +20,6 @@ namespace PhoneHost;
 
 public sealed class Phone : IDisposable
 {
-    public const string Commands = """
-        tap TEXT|IMAGE     tap the button with that text or image
-        switch             flip the switch
-        pick LANGUAGE      pick a language in the picker
-        back               the back button (closes an open popup first)
-        tag TEXT           hold an NFC tag whose first record reads TEXT
-        tag-empty | tag-unreadable | tag-unsupported
-        nfc off | nfc on   switch NFC off or on
-        qr TEXT            show the camera a QR code
-        refuse-camera      refuse the camera permission from now on
-        shake              shake the phone
-        """;
-
     readonly UiThread _ui = new();
     readonly TextWriter _output;
     readonly StringBuilder _said = new();
@@ -103,7 +90,7 @@ public sealed class Phone : IDisposable
                 case "qr": Find<CameraView>().Show(argument); break;
                 case "refuse-camera": Methods.CameraPermissionRefused = true; break;
                 case "shake": _devices.Shake(); break;
-                default: Print($"unknown command; the commands are:\n{Commands}"); break;
+                default: Print($"unknown command: {verb} (the README lists the commands)"); break;
             }
         });
     }

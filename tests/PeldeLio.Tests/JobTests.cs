@@ -15,12 +15,15 @@ public class JobTests
         var phone = new Phone(TextWriter.Null);
         phone.Start();
         if (visual)
-        {
-            phone.Do("tap settings.svg");
-            phone.Do("switch");
-            phone.Do("back");
-        }
+            Visual(phone);
         return phone;
+    }
+
+    static void Visual(Phone phone)
+    {
+        phone.Do("tap settings.svg");
+        phone.Do("switch");
+        phone.Do("back");
     }
 
     static string Description(string file) => File.ReadAllText(Path.Combine(AppContext.BaseDirectory, file)).Trim();
@@ -62,9 +65,7 @@ public class JobTests
     {
         using var phone = Start();
         Assert.Contains("speech (it-IT): Funzionalità non per non vedenti", phone.Do("nfc off"));
-        phone.Do("tap settings.svg");
-        phone.Do("switch");
-        phone.Do("back");
+        Visual(phone);
         Assert.Contains("alert [NFC] è stato riconosciuto correttamente Attivato", phone.Do("nfc on"));
     }
 
