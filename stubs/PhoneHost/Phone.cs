@@ -3,7 +3,6 @@
 // services, NFC reader, camera and alerts, starts the app through MauiProgram.CreateMauiApp, takes
 // one command a line and prints what the phone does and what the screen shows.
 using System.Collections.Concurrent;
-using System.Reflection;
 using System.Text;
 using BarcodeScanner.Mobile;
 using CommunityToolkit.Maui.Views;
@@ -146,7 +145,7 @@ public sealed class Phone : IDisposable
                 ImageButton image => $"[{Image(image.Source)}]",
                 Image image => $"image {Image(image.Source)}",
                 Switch toggle => $"switch {(toggle.IsToggled ? "on" : "off")}",
-                Picker picker => $"picker {picker.Title}: {picker.SelectedItem as string ?? string.Join(", ", picker.Items)}",
+                Picker picker => $"picker {picker.Title} {string.Join(", ", picker.Items)}",
                 CameraView camera => $"camera {(camera.IsScanning ? "scanning" : "idle")}, torch {(camera.TorchOn ? "on" : "off")}",
                 SKLottieView animation => $"animation {animation.Source}",
                 Map map => $"map at {Place(map.VisibleRegion!.Center)}; pins: {string.Join("; ", map.Pins.Select(pin => $"{pin.Label} {Place(pin.Location)}"))}",
@@ -224,8 +223,13 @@ public sealed class Phone : IDisposable
         public void Run(Action action)
         {
             Dispatch(action);
+            var waited = System.Diagnostics.Stopwatch.StartNew();
             while (Volatile.Read(ref _pending) > 0)
+            {
+                if (waited.Elapsed > TimeSpan.FromSeconds(30))
+                    throw new TimeoutException("The app is still busy after 30 s");
                 Thread.Sleep(10);
+            }
             if (Interlocked.Exchange(ref _failure, null) is { } failure)
                 throw new InvalidOperationException("The app failed", failure);
         }
