@@ -35,7 +35,7 @@ sealed class Devices(Phone phone) : IPreferences, ITextToSpeech, IFileSystem, IV
     public Task<IEnumerable<Locale>> GetLocalesAsync() =>
         Task.FromResult<IEnumerable<Locale>>([Voice("it", "IT", "Italiano"), Voice("en", "US", "English")]);
 
-    /// <summary>Speaks for a millisecond a character, or until the token stops it.</summary>
+    /// <summary>Speaks until the token stops it or the phone ends the speech after the next command.</summary>
     public async Task SpeakAsync(string text, SpeechOptions? options = null, CancellationToken cancelToken = default)
     {
         if (cancelToken.IsCancellationRequested)
@@ -44,7 +44,7 @@ sealed class Devices(Phone phone) : IPreferences, ITextToSpeech, IFileSystem, IV
         phone.Print($"speech ({voice}): {text.Trim()}");
         try
         {
-            await Task.Delay(text.Length, cancelToken);
+            await phone.Speech(cancelToken);
         }
         catch (OperationCanceledException)
         {

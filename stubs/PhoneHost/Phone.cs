@@ -65,7 +65,7 @@ public sealed class Phone : IDisposable
         return Task.FromResult(false);
     }
 
-    /// <summary>Carries out one command, waits until the app is idle, and returns what it printed.</summary>
+    /// <summary>Carries out one command, waits until the app is idle but for its speeches, and returns what it printed.</summary>
     public string Do(string command)
     {
         var words = command.Trim().Split(' ', 2);
@@ -75,8 +75,8 @@ public sealed class Phone : IDisposable
             switch (verb)
             {
                 case "tap": Tap(argument); break;
-                case "switch": Find<Switch>().IsToggled = !Find<Switch>().IsToggled; break;
-                case "pick": Find<Picker>().SelectedIndex = Find<Picker>().Items.IndexOf(argument); break;
+                case "switch": Find<Switch>(verb, toggle => toggle.IsToggled = !toggle.IsToggled); break;
+                case "pick": Find<Picker>(verb, picker => picker.SelectedIndex = picker.Items.IndexOf(argument)); break;
                 case "back":
                     if (_popup != null) _popup = null;
                     else _window!.Page!.SendBackButtonPressed();
@@ -86,7 +86,7 @@ public sealed class Phone : IDisposable
                 case "tag-unreadable": CrossNFC.Current.Present(null); break;
                 case "tag-unsupported": CrossNFC.Current.Present(new TagInfo { IsSupported = false }); break;
                 case "nfc": CrossNFC.Current.Switch(argument == "on"); break;
-                case "qr": Find<CameraView>().Show(argument); break;
+                case "qr": Find<CameraView>(verb, camera => camera.Show(argument)); break;
                 case "refuse-camera": Methods.CameraPermissionRefused = true; break;
                 case "shake": _devices.Shake(); break;
                 default: Print($"unknown command: {verb} (the README lists the commands)"); break;
@@ -112,13 +112,21 @@ public sealed class Phone : IDisposable
     IEnumerable<IVisualTreeElement> Shown() =>
         (_popup?.Content ?? (IVisualTreeElement)Top).GetVisualTreeDescendants();
 
-    T Find<T>() => Shown().OfType<T>().First();
+    void Find<T>(string verb, Action<T> use)
+    {
+        if (Shown().OfType<T>().FirstOrDefault() is { } control)
+            use(control);
+        else
+            Print($"nothing to {verb}: no {typeof(T).Name} on the screen");
+    }
+
+    internal Task Speech(CancellationToken token) => _ui.Speech(token);
 
     void Tap(string target)
     {
         foreach (var element in Shown())
         {
-            if (element is Button button && button.Text == target)
+            if (element is Button button && (button.Text ?? "") == target)
                 button.SendClicked();
             else if (element is ImageButton image && Image(image.Source) == target)
                 image.SendClicked();
@@ -197,12 +205,16 @@ public sealed class Phone : IDisposable
         protected override object CreatePlatformElement() => new();
     }
 
-    /// <summary>The app's UI thread: a queue that counts its work, async void methods included, so a command ends when the app is idle.</summary>
+    /// <summary>
+    /// The app's UI thread: a queue that counts its work, async void methods included, so a command
+    /// ends when the app is idle but for the speeches in progress.
+    /// </summary>
     sealed class UiThread : SynchronizationContext, IDispatcher, IDispatcherProvider, IDisposable
     {
         readonly BlockingCollection<Action> _queue = [];
         readonly Thread _thread;
-        int _pending;
+        readonly List<(int Command, TaskCompletionSource Speech)> _speeches = [];
+        int _pending, _speaking, _command;
         Exception? _failure;
 
         public UiThread()
@@ -220,11 +232,35 @@ public sealed class Phone : IDisposable
             _thread.Start();
         }
 
+        /// <summary>Carries out a command, then ends the speeches that earlier commands started.</summary>
         public void Run(Action action)
+        {
+            var command = ++_command;
+            Wait(action);
+            Wait(() =>
+            {
+                var ended = _speeches.FindAll(speech => speech.Command < command);
+                _speeches.RemoveAll(speech => speech.Command < command);
+                ended.ForEach(speech => speech.Speech.TrySetResult());
+            });
+        }
+
+        /// <summary>A speech lasts until its token stops it or until the command after the one that started it is done.</summary>
+        public Task Speech(CancellationToken token)
+        {
+            var speech = new TaskCompletionSource();
+            Interlocked.Increment(ref _speaking);
+            speech.Task.ContinueWith(_ => Interlocked.Decrement(ref _speaking), TaskContinuationOptions.ExecuteSynchronously);
+            token.Register(() => speech.TrySetCanceled(token));
+            _speeches.Add((_command, speech));
+            return speech.Task;
+        }
+
+        void Wait(Action action)
         {
             Dispatch(action);
             var waited = System.Diagnostics.Stopwatch.StartNew();
-            while (Volatile.Read(ref _pending) > 0)
+            while (Volatile.Read(ref _pending) > Volatile.Read(ref _speaking))
             {
                 if (waited.Elapsed > TimeSpan.FromSeconds(30))
                     throw new TimeoutException("The app is still busy after 30 s");

@@ -35,6 +35,7 @@ public class JobTests
         phone.Do("nfc off");
         var said = phone.Start();
         Assert.IsType<MainPage>(phone.Top);
+        phone.Do("shake");
         Assert.True(CrossNFC.Current.IsListening);
         Assert.Contains("speech (it-IT): Questo dispositivo non supporta NFC", said);
     }
@@ -108,13 +109,16 @@ public class JobTests
     {
         using var phone = Start();
         phone.Do("tag 1");
-        Assert.Contains("image audiooff.svg", phone.Do("shake"));
+        var stopped = phone.Do("shake");
+        Assert.Contains("speech stopped", stopped);
+        Assert.Contains("image audiooff.svg", stopped);
         phone.Do("back");
         phone.Do("tag 2");
         Assert.Contains("image audiooff.svg", phone.Do("shake"));
         var said = phone.Do("shake");
         Assert.Contains(Description("2_it.txt"), said);
         Assert.DoesNotContain(Description("1_it.txt"), said);
+        Assert.Contains("speech stopped", phone.Do("back"));
     }
 
     [Fact]
