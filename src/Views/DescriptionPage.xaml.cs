@@ -14,7 +14,8 @@ public partial class DescriptionPage : ContentPage
    public string valore;
     public CancellationTokenSource cts { get; set; }
     /// <summary>
-    /// When set, picks the text file's language; otherwise the language from SettingsPage is used.
+    /// When set, picks the language of the text file and of the voice; otherwise the language from
+    /// SettingsPage is used.
     /// </summary>
     public static Language SelectedLanguage { get; set; }
     /// <summary>
@@ -40,7 +41,7 @@ public partial class DescriptionPage : ContentPage
     {
         var Culture = await TextToSpeech.GetLocalesAsync();
         Locale locale;
-        if (SettingsPage.SelectedLanguage.Culture == "it-IT")
+        if ((SelectedLanguage ?? SettingsPage.SelectedLanguage).Culture == "it-IT")
         {
             locale = Culture.FirstOrDefault(locale => locale.Language.Contains("it"));
         }
@@ -78,6 +79,8 @@ public partial class DescriptionPage : ContentPage
 
         // A fresh token source per utterance, so a previous cancel does not stop the new one.
         cts = new CancellationTokenSource();
+        variabileSuono = true;
+        Immagine.Source = "audio.svg";
         using var stream1 = await FileSystem.OpenAppPackageFileAsync($"{valore}_{lingua}.txt");
         using var reader1 = new StreamReader(stream1);
         var contents1 = reader1.ReadToEnd();

@@ -12,7 +12,8 @@ public partial class DescriptionPageVedenti : ContentPage
     public CancellationTokenSource cts { get; set; }
 
     /// <summary>
-    /// When set, picks the text file's language; otherwise SettingsPage's language is used.
+    /// When set, picks the language of the text file and of the voice; otherwise SettingsPage's
+    /// language is used.
     /// </summary>
     public static Language SelectedLanguage { get; set; }
     /// <summary>
@@ -36,7 +37,7 @@ public partial class DescriptionPageVedenti : ContentPage
     {
         var Culture = await TextToSpeech.GetLocalesAsync();
         Locale locale;
-        if(SettingsPage.SelectedLanguage.Culture == "it-IT")
+        if((SelectedLanguage ?? SettingsPage.SelectedLanguage).Culture == "it-IT")
         {
             // Picks the first voice whose language contains "it" for it-IT, else "en"; null if
             // none matches.
@@ -75,6 +76,8 @@ public partial class DescriptionPageVedenti : ContentPage
 
         // New source per utterance so an earlier cancel does not silence this one.
         cts = new CancellationTokenSource();
+        variabileSuono = true;
+        Bottone.Source = "audio.svg";
         using var stream1 = await FileSystem.OpenAppPackageFileAsync($"{valore}_{lingua}.txt");
         using var reader1 = new StreamReader(stream1);
         var contents1 = reader1.ReadToEnd();
