@@ -26,7 +26,7 @@ namespace PeldeLio
         bool _deviceIsListening = false;
         bool _nfcIsEnabled = false;
 
-        string[] array = new[] { "1", "2", "3", "4", "5"};
+        string[] pointIds = new[] { "1", "2", "3", "4", "5"};
 
         SpeechOptions options = new SpeechOptions();
 
@@ -231,11 +231,11 @@ namespace PeldeLio
             else
             {
                 // Only the first NDEF record is read; the tag is ignored unless its text payload
-                // is one of the five point-of-interest ids in array.
+                // is one of the five point-of-interest ids in pointIds.
                 var record = tagInfo.Records[0];
-                // Messages outside array, such as foreign tags, are silently dropped with no alert
+                // Messages outside pointIds, such as foreign tags, are silently dropped with no alert
                 // or speech.
-                if (array.Contains(record.Message))
+                if (pointIds.Contains(record.Message))
                 {
                     // Events are removed before the delay and the push, so a tag still held
                     // against the phone cannot queue a second navigation.

@@ -8,7 +8,7 @@ namespace PeldeLio;
 
 public partial class QrCodePage : ContentPage
 {
-    string[] array = { "1", "2", "3", "4", "5" };
+    string[] pointIds = { "1", "2", "3", "4", "5" };
     public QrCodePage()
     {
         Methods.SetSupportBarcodeFormat(BarcodeFormats.QRCode);
@@ -39,7 +39,7 @@ public partial class QrCodePage : ContentPage
         // thread.
         Dispatcher.Dispatch(async () =>
         {
-            if (array.Contains(result))
+            if (pointIds.Contains(result))
             {
                 await Navigation.PushAsync(new DescriptionPageVedenti(result));
             }

@@ -39,15 +39,15 @@ public partial class DescriptionPage : ContentPage
     /// </summary>
     public async Task SpeakSettings()
     {
-        var Culture = await TextToSpeech.GetLocalesAsync();
+        var locales = await TextToSpeech.GetLocalesAsync();
         Locale locale;
         if ((SelectedLanguage ?? SettingsPage.SelectedLanguage).Culture == "it-IT")
         {
-            locale = Culture.FirstOrDefault(locale => locale.Language.Contains("it"));
+            locale = locales.FirstOrDefault(locale => locale.Language.Contains("it"));
         }
         else
         {
-            locale = Culture.FirstOrDefault(locale => locale.Language.Contains("en"));
+            locale = locales.FirstOrDefault(locale => locale.Language.Contains("en"));
         }
         SpeechOptions options = new SpeechOptions
         {
@@ -81,14 +81,14 @@ public partial class DescriptionPage : ContentPage
         cts = new CancellationTokenSource();
         variabileSuono = true;
         Immagine.Source = "audio.svg";
-        using var stream1 = await FileSystem.OpenAppPackageFileAsync($"{valore}_{lingua}.txt");
-        using var reader1 = new StreamReader(stream1);
-        var contents1 = reader1.ReadToEnd();
+        using var stream = await FileSystem.OpenAppPackageFileAsync($"{valore}_{lingua}.txt");
+        using var reader = new StreamReader(stream);
+        var contents = reader.ReadToEnd();
 
 
         // Awaits until speech ends or the token is cancelled by leaving the page, back, button or
         // shake.
-        await TextToSpeech.Default.SpeakAsync(contents1, options, cancelToken: cts.Token);
+        await TextToSpeech.Default.SpeakAsync(contents, options, cancelToken: cts.Token);
     }
 
     protected override bool OnBackButtonPressed()
@@ -157,11 +157,11 @@ public partial class DescriptionPage : ContentPage
             }
 
             cts = new CancellationTokenSource();
-            using var stream1 = await FileSystem.OpenAppPackageFileAsync($"{valore}_{lingua}.txt");
-            using var reader1 = new StreamReader(stream1);
-            var contents1 = reader1.ReadToEnd();
+            using var stream = await FileSystem.OpenAppPackageFileAsync($"{valore}_{lingua}.txt");
+            using var reader = new StreamReader(stream);
+            var contents = reader.ReadToEnd();
             Immagine.Source = "audio.svg";
-            await TextToSpeech.Default.SpeakAsync(contents1, options, cancelToken: cts.Token);
+            await TextToSpeech.Default.SpeakAsync(contents, options, cancelToken: cts.Token);
         }
         else
         {

@@ -35,17 +35,17 @@ public partial class DescriptionPageVedenti : ContentPage
     /// </summary>
     public async Task SpeakSettings()
     {
-        var Culture = await TextToSpeech.GetLocalesAsync();
+        var locales = await TextToSpeech.GetLocalesAsync();
         Locale locale;
         if((SelectedLanguage ?? SettingsPage.SelectedLanguage).Culture == "it-IT")
         {
             // Picks the first voice whose language contains "it" for it-IT, else "en"; null if
             // none matches.
-            locale = Culture.FirstOrDefault(locale => locale.Language.Contains("it"));
+            locale = locales.FirstOrDefault(locale => locale.Language.Contains("it"));
         }
         else
         {
-            locale = Culture.FirstOrDefault(locale => locale.Language.Contains("en"));
+            locale = locales.FirstOrDefault(locale => locale.Language.Contains("en"));
         }
         SpeechOptions options = new SpeechOptions
         {
@@ -78,13 +78,13 @@ public partial class DescriptionPageVedenti : ContentPage
         cts = new CancellationTokenSource();
         variabileSuono = true;
         Bottone.Source = "audio.svg";
-        using var stream1 = await FileSystem.OpenAppPackageFileAsync($"{valore}_{lingua}.txt");
-        using var reader1 = new StreamReader(stream1);
-        var contents1 = reader1.ReadToEnd();
+        using var stream = await FileSystem.OpenAppPackageFileAsync($"{valore}_{lingua}.txt");
+        using var reader = new StreamReader(stream);
+        var contents = reader.ReadToEnd();
         // Shows the same text that is read aloud.
-        testo.Text = contents1;
+        testo.Text = contents;
 
-        await TextToSpeech.Default.SpeakAsync(contents1, options, cancelToken: cts.Token);
+        await TextToSpeech.Default.SpeakAsync(contents, options, cancelToken: cts.Token);
     }
 
     protected override bool OnBackButtonPressed()
@@ -157,11 +157,11 @@ public partial class DescriptionPageVedenti : ContentPage
             }
 
             cts = new CancellationTokenSource();
-            using var stream1 = await FileSystem.OpenAppPackageFileAsync($"{valore}_{lingua}.txt");
-            using var reader1 = new StreamReader(stream1);
-            var contents1 = reader1.ReadToEnd();
+            using var stream = await FileSystem.OpenAppPackageFileAsync($"{valore}_{lingua}.txt");
+            using var reader = new StreamReader(stream);
+            var contents = reader.ReadToEnd();
             Bottone.Source = "audio.svg";
-            await TextToSpeech.Default.SpeakAsync(contents1, options, cancelToken: cts.Token);
+            await TextToSpeech.Default.SpeakAsync(contents, options, cancelToken: cts.Token);
         }
         else
         {

@@ -27,14 +27,14 @@ public partial class MapPage : ContentPage
 
 			// Pin labels are read once here, so a language change later does not relabel pins
 			// until the page is built again.
-			var pin = new Pin
+			var pinOrto = new Pin
 		{
 			Label = LocalizationResourceManager.Instance["Orto"].ToString(),
 			Location = new Location(45.70504071371524, 9.383435329825861),
 			Type = PinType.Place
 		};
 
-			var pin1 = new Pin
+			var pinIngresso = new Pin
 		{
 			Label = LocalizationResourceManager.Instance["Ingresso"].ToString(),
 			Location = new Location(45.70504734075713, 9.382913405097815 ),
@@ -79,8 +79,8 @@ public partial class MapPage : ContentPage
 		};
 		
 			// Pins are added in this order; the order carries no meaning beyond display.
-			myMap.Pins.Add(pin1); 
-			myMap.Pins.Add(pin);
+			myMap.Pins.Add(pinIngresso); 
+			myMap.Pins.Add(pinOrto);
 			myMap.Pins.Add(pinGiardino);
 			myMap.Pins.Add(pinCV);
 			myMap.Pins.Add(pinBird);
