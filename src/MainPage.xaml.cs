@@ -60,13 +60,12 @@ namespace PeldeLio
             {
                 locale = locales.FirstOrDefault(locale => locale.Language.Contains("en"));
             }
-            var options = new SpeechOptions
+            options = new SpeechOptions
             {
                 Pitch = 1.1f,
                 Volume = 1.0f,
                 Locale = locale
             };
-            this.options = options;
 
         }
 
@@ -243,8 +242,7 @@ namespace PeldeLio
 
                     await Task.Delay(500);
 
-                    TimeSpan timeSpan = TimeSpan.FromSeconds(0.3);
-                    Vibration.Default.Vibrate(timeSpan);
+                    Vibration.Default.Vibrate(TimeSpan.FromSeconds(0.3));
 
                     // "toggle" true means the visual mode: alerts and the on-screen description
                     // page. False, the default, means the spoken mode for blind visitors.
@@ -363,8 +361,7 @@ namespace PeldeLio
 
         void ShowPopup()
         {
-            var popup = new HelpNFCPopup();
-            this.ShowPopup(popup);
+            this.ShowPopup(new HelpNFCPopup());
         }
     }
 }

@@ -68,7 +68,6 @@ public partial class QrCodePage : ContentPage
     }
     private void ShowQrPopup()
     {
-        HelpQrPopup helpQrPopup = new HelpQrPopup();
-        this.ShowPopup(helpQrPopup);
+        this.ShowPopup(new HelpQrPopup());
     }
 }

@@ -47,13 +47,12 @@ public partial class DescriptionPageVedenti : ContentPage
         {
             locale = locales.FirstOrDefault(locale => locale.Language.Contains("en"));
         }
-        SpeechOptions options = new SpeechOptions
+        options = new SpeechOptions
         {
             Pitch = 1.1f,
             Volume = 1.0f,
             Locale = locale
         };
-        this.options = options;
     }
 
     protected override async void OnAppearing()

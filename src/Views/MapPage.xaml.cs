@@ -98,8 +98,7 @@ public partial class MapPage : ContentPage
 	/// </summary>
 	private void ShowPopup()
 	{
-		var popup = new HelpMapsPopup();
-		this.ShowPopup(popup);
+		this.ShowPopup(new HelpMapsPopup());
 	}
 
 }
