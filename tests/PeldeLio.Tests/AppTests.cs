@@ -8,7 +8,7 @@ using Xunit;
 namespace PeldeLio.Tests;
 
 /// <summary>Each test starts the app on the phone stand-in and uses it as a visitor would.</summary>
-public class JobTests
+public class AppTests
 {
     static Phone Start(bool visual = false)
     {
