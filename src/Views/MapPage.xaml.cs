@@ -44,7 +44,7 @@ public partial class MapPage : ContentPage
 			var pinGiardino = new Pin
 		{
 			Label = LocalizationResourceManager.Instance["Giardino"].ToString(),
-			Location = new Location(45.70496118914696, 9.383663078804641),
+			Location = location,
 			Type = PinType.Place
 		};
 
